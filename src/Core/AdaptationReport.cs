@@ -6,6 +6,19 @@ using System.Linq;
 
 namespace ICRebuild.Core;
 
+public enum AdaptationIssue
+{
+    None,
+    // A VersionLocked module on a client other than the audited version.
+    VersionMismatch,
+    // A module that RequiresSdkOffsets, on a client without them.
+    MissingSdkOffsets,
+    // A signature not found, or not unique where RequireUnique.
+    SignatureFailed,
+}
+
+public enum Adaptation { Audited, Adapted, Blocked }
+
 /// <summary>
 /// RequireUnique defaults to true when omitted.
 /// </summary>
